@@ -48,8 +48,8 @@ namespace GallaRex.LibNFT
             var config = Utils.SingletonScriptableObject<LibNFTConfiguration>.Instance;
             if (config)
 			{
-                // In FIRST_TARGET mode the camera starts at the origin with no rotation.
-                if (config.WorldCenterMode == LibNFTConfiguration.WorldCenterModeTypes.FIRST_TARGET)
+                // In Target mode the camera starts at the origin with no rotation.
+                if (config.WorldCenterMode == Utils.WorldCenterMode.Target)
                 {
                     targetCamera.transform.position = Vector3.zero;
                     targetCamera.transform.rotation = Quaternion.identity;

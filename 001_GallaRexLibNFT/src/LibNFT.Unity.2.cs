@@ -4,81 +4,6 @@ using System.Runtime.InteropServices;
 namespace GallaRex.LibNFT {
 
 /// <summary>
-/// The numeric values are part of the native contract, since libnft_ITarget_status returns this
-/// enum directly.
-/// </summary>
-public enum TrackingStatus {
-    UNAVAILABLE    = 0,
-    REGISTERED     = 1,
-    IDENTIFIED     = 2,
-    TRACKED        = 3,
-}
-
-/// <summary>
-/// UNKNOWN is pinned to -1, so RGBA starts at 0 and each later member counts up by one. Inserting
-/// or reordering members shifts every following value.
-/// </summary>
-public enum PixelFormat {
-    UNKNOWN = -1,
-    RGBA,       
-    BGRA,       
-    ARGB,       
-    ABGR,       
-    RGB,        
-    BGR,        
-    YUV_420_NV21, 
-    YUV_420_NV12  
-}
-
-/// <summary>
-/// The value is passed straight into the setup calls, so the member order must stay as it is.
-/// </summary>
-public enum StorageType {
-    STORAGE_PATH,       
-    STORAGE_ASSET       
-}
-
-/// <summary>
-/// The values start at 0 in declared order and are marshalled directly by
-/// libnft_Camera_setFocusMode, so reordering the members changes their meaning on the native side.
-/// </summary>
-public enum FocusMode {
-    FOCUS_NONE,
-    FOCUS_MACRO,
-    FOCUS_FIXED,
-    FOCUS_INFINITY,
-    FOCUS_AUTO,
-    FOCUS_CONTINUOUS
-}
-
-/// <summary>
-/// Sequential layout keeps the fields in declared order, with no reordering, so the struct can
-/// cross the native boundary as-is.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-public struct Vector2f {
-    public float x;
-    public float y;
-}
-[StructLayout(LayoutKind.Sequential)]
-public struct Vector2i {
-    public int x;
-    public int y;
-}
-[StructLayout(LayoutKind.Sequential)]
-public struct Vector3f {
-    public float x;
-    public float y;
-    public float z;
-}
-[StructLayout(LayoutKind.Sequential)]
-public struct Vector4f {
-    public float x;
-    public float y;
-    public float z;
-    public float w;
-}
-/// <summary>
 /// The fields are stored row by row, r00 through r22. Code that copies these into a column-major
 /// matrix must transpose them.
 /// </summary>
@@ -113,29 +38,6 @@ public struct Matrix34f {
     public float r22;
     public float r23;
 }
-/// <summary>
-/// This is a 4x4 row-major matrix, as returned by the projection and poseGL calls.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-public struct Matrix44f {
-    public float r00;
-    public float r01;
-    public float r02;
-    public float r03;
-    public float r10;
-    public float r11;
-    public float r12;
-    public float r13;
-    public float r20;
-    public float r21;
-    public float r22;
-    public float r23;
-    public float r30;
-    public float r31;
-    public float r32;
-    public float r33;
-}
-
 /// <summary>
 /// Every entry point uses the Cdecl convention and resolves against the library named "nft". Value
 /// types such as Vector2i and Matrix44f are returned by value, so their field order must match the

@@ -534,7 +534,7 @@ namespace GallaRex.LibNFT {
     }
 
     public void UpdateMesh() {
-      GetComponent<MeshFilter>().mesh = GallaRex.CreateShape.Cylinder(topDiameter, bottomDiameter, sideLength, false, false, new Texture2D[] {Texture}, targetName);
+      GetComponent<MeshFilter>().mesh = GallaRex.LibNFT.CreateShape.Cylinder(topDiameter, bottomDiameter, sideLength, false, false, new Texture2D[] {Texture}, targetName);
     }
 
   
@@ -627,7 +627,7 @@ namespace GallaRex.LibNFT {
       mat.mainTexture = texture;
       // The plane is sized in texture pixels, so an image of 640 by 480 gives a plane of 640 by
       // 480 units.
-      GetComponent<MeshFilter>().mesh = GallaRex.CreateShape.Plane(texture.width, texture.height, targetName);
+      GetComponent<MeshFilter>().mesh = GallaRex.LibNFT.CreateShape.Plane(texture.width, texture.height, targetName);
       GetComponent<MeshRenderer>().material = mat;
     }
 
