@@ -43,6 +43,25 @@ namespace GallaRex.LibNFT.Tests
             Application.platform = RuntimePlatform.WindowsEditor;
         }
 
+        /// <summary>Clicks GameObject/LibNFT/item and gives the object it selects.</summary>
+        protected static GameObject Menu(string item)
+        {
+            EditorApplication.ExecuteMenuItem("GameObject/LibNFT/" + item);
+            return Selection.activeGameObject;
+        }
+
+        /// <summary>A Target2D and a TargetCylinder for the images named (null: none), then ARCamera and
+        /// ARSession: the targets start first, and hide, before the session looks for them.</summary>
+        protected ARSession ArScene(string image2D, string imageCylinder)
+        {
+            if (image2D != null)
+                Menu("Target2D").GetComponent<Target2D>().targetName = image2D;
+            if (imageCylinder != null)
+                Menu("TargetCylinder").GetComponent<TargetCylinder>().targetName = imageCylinder;
+            Menu("ARCamera");
+            return Menu("ARSession").GetComponent<ARSession>();
+        }
+
         /// <summary>Writes a blank PNG's header (all that is read of it) of the given size.</summary>
         protected string WritePng(string folder, string name, int width, int height)
         {

@@ -54,6 +54,11 @@ namespace GallaRex.LibNFT
 		/// </summary>
 		void Start ()
         {
+            arCamera = FindObjectOfType<ARCamera>();
+            configuration = Utils.SingletonScriptableObject<LibNFTConfiguration>.Instance;
+            targets2D = FindObjectsOfType<Target2D>(true);
+            targetsCylinder = FindObjectsOfType<TargetCylinder>(true);
+            TargetTrackerBehaviour.camera = arCamera.gameObject;
             switch (Application.platform)
             {
                 case RuntimePlatform.OSXEditor:
