@@ -30,20 +30,13 @@ namespace GallaRex.LibNFT.Tests
             Assert.NotNull(Menu("ARSession").GetComponent<ARSession>());
         }
 
-        [Fact]
-        public void Target2DMenuMakesATargetWithMesh()
+        [Theory]
+        [InlineData("Target2D", typeof(Target2D))]
+        [InlineData("TargetCylinder", typeof(TargetCylinder))]
+        public void TargetMenusMakeATargetWithMesh(string item, System.Type type)
         {
-            var go = Menu("Target2D");
-            Assert.NotNull(go.GetComponent<Target2D>());
-            Assert.NotNull(go.GetComponent<MeshFilter>());
-            Assert.NotNull(go.GetComponent<MeshRenderer>());
-        }
-
-        [Fact]
-        public void TargetCylinderMenuMakesATargetWithMesh()
-        {
-            var go = Menu("TargetCylinder");
-            Assert.NotNull(go.GetComponent<TargetCylinder>());
+            var go = Menu(item);
+            Assert.IsType(type, go.GetComponent<TargetController>());
             Assert.NotNull(go.GetComponent<MeshFilter>());
             Assert.NotNull(go.GetComponent<MeshRenderer>());
         }

@@ -40,6 +40,8 @@ namespace GallaRex.LibNFT.Tests
             var mesh = CreateShape.Cylinder(65, 50, 75, false, false, new[] { new Texture2D(1000, 400) }, "cup");
             Assert.Equal(1f, Radius(mesh.vertices[42]), 5);
             Assert.Equal(50f / 65f, Radius(mesh.vertices[43]), 5);
+            // the side, from the top rim to the bottom rim, is as long as lengthSide (scaled like the radii)
+            Assert.Equal(75f / 32.5f, (mesh.vertices[42] - mesh.vertices[43]).magnitude, 4);
             Assert.All(mesh.uv, uv => Assert.True(float.IsFinite(uv.x) && float.IsFinite(uv.y)));
             Assert.Throws<NullReferenceException>(() => CreateShape.Cylinder(65, 50, 75, false, false, new Texture2D[] { null }, "cup"));
         }

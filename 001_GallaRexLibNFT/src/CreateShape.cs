@@ -53,8 +53,8 @@ namespace GallaRex.LibNFT
             // Every size is divided by the larger radius, so the wider end has radius 1.
             float max = Math.Max(diameterTop, diameterBottom) / 2;
             // For example, diameters 4 and 4 with side 10 give max 2, length 10/2 = 5 and both
-            // radii 1. If the diameter difference exceeds lengthSide, the square root gives NaN.
-            float length = Mathf.Sqrt(Mathf.Pow(lengthSide, 2) - Mathf.Pow(diameterBottom - diameterTop, 2)) / max;
+            // radii 1. If the radius difference exceeds lengthSide, the square root gives NaN.
+            float length = Mathf.Sqrt(Mathf.Pow(lengthSide, 2) - Mathf.Pow((diameterBottom - diameterTop) / 2, 2)) / max;
             float radiusTop = diameterTop / 2 / max;
             float radiusBottom = diameterBottom / 2 / max;
             int prec = 20;
