@@ -41,6 +41,8 @@ namespace GallaRex.LibNFT.Tests
         {
             EditorApplication.isPlaying = false;
             Application.platform = RuntimePlatform.WindowsEditor;
+            if (Directory.Exists(dataPath))
+                Directory.Delete(dataPath, true);
         }
 
         /// <summary>Clicks GameObject/LibNFT/item and gives the object it selects.</summary>
