@@ -9,8 +9,6 @@ namespace GallaRex.LibNFT.Tests
     /// <summary>The menu items and inspectors, run as a user would on the editor stand-in.</summary>
     public class EditorTests : SceneTest
     {
-        static float Radius(Vector3 v) => (float)System.Math.Sqrt(v.x * v.x + v.z * v.z);
-
         [Fact]
         public void ARCameraMenuMakesABlackForwardCameraAboveOthers()
         {
@@ -107,15 +105,15 @@ namespace GallaRex.LibNFT.Tests
             inspector.OnInspectorGUI();
             var mesh = target.GetComponent<MeshFilter>().mesh;
             Assert.Equal(65f, target.bottomDiameter);
-            Assert.Equal(1f, Radius(mesh.vertices[42]), 5);
-            Assert.Equal(1f, Radius(mesh.vertices[43]), 5);
+            Assert.Equal(1f, ShapeTests.Radius(mesh.vertices[42]), 5);
+            Assert.Equal(1f, ShapeTests.Radius(mesh.vertices[43]), 5);
             Assert.Equal(new Vector2(0, 1), mesh.uv[42]);
 
             EditorGUILayout.UserTypes("topDiameter", 130f);
             inspector.OnInspectorGUI();
             mesh = target.GetComponent<MeshFilter>().mesh;
-            Assert.Equal(1f, Radius(mesh.vertices[42]), 5);
-            Assert.Equal(0.5f, Radius(mesh.vertices[43]), 5);
+            Assert.Equal(1f, ShapeTests.Radius(mesh.vertices[42]), 5);
+            Assert.Equal(0.5f, ShapeTests.Radius(mesh.vertices[43]), 5);
 
             target.transform.localScale = new Vector3(2, 1, 1);
             inspector.OnInspectorGUI();

@@ -7,7 +7,8 @@ namespace GallaRex.LibNFT.Tests
 {
     public class ShapeTests
     {
-        static float Radius(Vector3 v) => (float)Math.Sqrt(v.x * v.x + v.z * v.z);
+        /// <summary>A vertex's distance from the y axis.</summary>
+        internal static float Radius(Vector3 v) => (float)Math.Sqrt(v.x * v.x + v.z * v.z);
 
         [Fact]
         public void PlaneNormalisesTheLongerSide()

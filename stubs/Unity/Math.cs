@@ -56,7 +56,6 @@ namespace UnityEngine
         public static Vector4 operator /(Vector4 a, float d) => new Vector4(a.x / d, a.y / d, a.z / d, a.w / d);
         public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
         public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-        internal float this[int i] => i == 0 ? x : i == 1 ? y : i == 2 ? z : w;
     }
 
     public struct Quaternion

@@ -100,12 +100,11 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        Transform parentTransform;
         readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Transform parent => parentTransform;
+        public Transform parent { get; private set; }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -133,8 +132,8 @@ namespace UnityEngine
         {
             Vector3 p = position, s = lossyScale;
             Quaternion r = rotation;
-            parentTransform?.children.Remove(this);
-            parentTransform = newParent;
+            parent?.children.Remove(this);
+            parent = newParent;
             newParent?.children.Add(this);
             position = p;
             rotation = r;
