@@ -77,6 +77,7 @@ namespace GallaRex.LibNFT.Tests
             EditorGUILayout.UserPicks("poster.png");
             inspector.OnInspectorGUI();
             Assert.Equal("poster.png", target.targetName);
+            Assert.True(EditorUtility.IsDirty(target));
             var mesh = target.GetComponent<MeshFilter>().mesh;
             Assert.Equal(new Vector3(1f, 0, 0.75f), mesh.vertices[3]);
             Assert.Equal("M_poster.png", target.GetComponent<MeshRenderer>().material.name);
@@ -96,6 +97,7 @@ namespace GallaRex.LibNFT.Tests
             EditorGUILayout.UserPicks("label.png");
             inspector.OnInspectorGUI();
             Assert.Equal("label.png", target.targetName);
+            Assert.True(EditorUtility.IsDirty(target));
             Assert.Equal(1000, target.Texture.width);
             Assert.Equal("M_label.png", target.GetComponent<MeshRenderer>().material.name);
             Assert.Null(target.GetComponent<MeshFilter>().mesh);

@@ -64,6 +64,7 @@ namespace GallaRex.LibNFT{
 			// different file is picked.
 			if(index >= 0 && index < options.Count && index != options.IndexOf(target2D.targetName)){
 				target2D.targetName = options[index];
+				EditorUtility.SetDirty(target2D);
 				target2D.OnDrawTexture ();
 			}
 			if (target2D.Texture != null) {

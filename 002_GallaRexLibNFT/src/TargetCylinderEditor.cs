@@ -105,6 +105,7 @@ namespace GallaRex.LibNFT
 			if (index >= 0 && index < options.Count && index != options.IndexOf(targetCylinder.targetName))
 			{
 				targetCylinder.targetName = options[index];
+				EditorUtility.SetDirty(targetCylinder);
 				targetCylinder.UpdateTexture();
 			}
 			if (targetCylinder.Texture != null)
