@@ -77,15 +77,18 @@ namespace GallaRex.LibNFT.Tests
             Assert.Equal(Vector3.zero, Find<ARCamera>().transform.position);
         }
 
-        [Fact]
-        public void CameraModeMovesTheCameraInsteadOfTheTarget2D()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CameraModeMovesTheCameraInsteadOfTheTarget(bool cylinder)
         {
-            WritePng(ImageTargets, "poster.png", 800, 600);
-            ArScene("poster.png", null);
+            WritePng(cylinder ? CylinderTargets : ImageTargets, "poster.png", 800, 600);
+            ArScene(cylinder ? null : "poster.png", cylinder ? "poster.png" : null);
             configuration.WorldCenterMode = Utils.WorldCenterMode.Camera;
             Play(1);
-            Assert.True(Find<Target2D>().gameObject.activeSelf);
-            Assert.Equal(Vector3.zero, Find<Target2D>().transform.localPosition);
+            var target = Find<TargetController>();
+            Assert.True(target.gameObject.activeSelf);
+            Assert.Equal(Vector3.zero, target.transform.localPosition);
             Assert.NotEqual(Vector3.zero, Find<ARCamera>().transform.localPosition);
         }
 

@@ -177,6 +177,7 @@ namespace GallaRex.LibNFT
             {
                 // A frame with no image data is neither drawn nor projected.
                 Debug.Log("[LibNFT] image is null");
+                frame.Dispose();
                 return;
             }
 

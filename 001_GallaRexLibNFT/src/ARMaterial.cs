@@ -43,7 +43,7 @@ namespace GallaRex.LibNFT
                         ARMat = new Material(ARShader.RGB);
                         ARMat.SetTexture("_MainTex", texture);
                     }
-                    texture.LoadRawTextureData(new IntPtr(imageData.ToInt64()), -1);
+                    texture.LoadRawTextureData(new IntPtr(imageData.ToInt64()), imageSize.x * imageSize.y * 4);
                     texture.Apply();
                     break;
                 // BGRA bytes are loaded into an RGBA32 texture as they are; only the shader
@@ -55,7 +55,7 @@ namespace GallaRex.LibNFT
                         ARMat = new Material(ARShader.BGR);
                         ARMat.SetTexture("_MainTex", texture);
                     }
-                    texture.LoadRawTextureData(new IntPtr(imageData.ToInt64()), -1);
+                    texture.LoadRawTextureData(new IntPtr(imageData.ToInt64()), imageSize.x * imageSize.y * 4);
                     texture.Apply();
                     break;
                 // An unknown format creates and uploads nothing.

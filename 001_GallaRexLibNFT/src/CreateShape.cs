@@ -159,7 +159,7 @@ namespace GallaRex.LibNFT
             uvs[u++] = new Vector2(0.5f, 0.5f);
             for (; u <= prec * 2 + 1; u++) 
             {
-                float angle = (float)u / (float)prec * ang;
+                float angle = (float)(u - prec - 1) / (float)prec * ang;
                 uvs[u] = new Vector2(Mathf.Cos(angle) * 0.5f + 0.5f, Mathf.Sin(angle) * 0.5f + 0.5f);
             }
 

@@ -704,9 +704,7 @@ namespace GallaRex.LibNFT {
               Utils.SetMatrixOnTransformCylinder(targetController.transform, mat, true, targetController.transform);
               break;
             case Utils.WorldCenterMode.Camera:
-              Utils.SetMatrixOnTransformCylinder(targetController.transform, mat, true, targetController.transform);
-              // In Camera mode this still moves the target, not the camera, with the same call as
-              // Target mode; only Target2D moves the camera.
+              Utils.SetMatrixOnTransformCylinder(camera.transform, mat.inverse, false, targetController.transform);
               break;
             }
           }

@@ -366,7 +366,7 @@ namespace GallaRex.LibNFT
             // plain string concatenation.
             var libNameTargetTypePath = Path.Combine(libName, targetsType.ToString()) + "/";
             //workaround for Android which loads data from .jar package
-            var reader = new UnityWebRequest("jar:file://" + Application.dataPath + "!/assets/" + libNameTargetTypePath + targetName);
+            using var reader = new UnityWebRequest("jar:file://" + Application.dataPath + "!/assets/" + libNameTargetTypePath + targetName);
             reader.downloadHandler = new DownloadHandlerBuffer();
             // Suspends the coroutine until the request completes.
             yield return reader.SendWebRequest();

@@ -13,6 +13,8 @@ namespace UnityEngine
     public enum TextureFormat { RGBA32 = 4 }
     public enum ScaleMode { ScaleToFit = 2 }
 
+    public class UnityException : Exception { public UnityException(string message) : base(message) { } }
+
     public class Camera : Component
     {
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
@@ -107,10 +109,12 @@ namespace UnityEngine
             return false;
         }
 
-        /// <summary>A size of -1 copies width * height * 4 bytes.</summary>
+        /// <summary>Like Unity, refuses a size smaller than the texture's width * height * 4 bytes.</summary>
         public void LoadRawTextureData(IntPtr source, int size)
         {
-            data = new byte[size < 0 ? width * height * 4 : size];
+            if (size < width * height * 4)
+                throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
+            data = new byte[size];
             Marshal.Copy(source, data, 0, data.Length);
         }
 
